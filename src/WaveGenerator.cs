@@ -36,7 +36,7 @@ public class WaveGenerator : MonoBehaviour
     private float lastAutoGenerateWaveTime = -10000.0f;
     private float autoGenerateEnabledTime;
 
-    private bool autoGenerateEnabled = true;
+    private bool autoGenerateEnabled = false;
     private bool goldGeneratorEnabled = false;
 
     private float hoverFadeDuration = 0.3f;
