@@ -9,7 +9,7 @@ using Rewired;
 public class PlayerController : MonoBehaviour
 {
     public float moveSpeed = 3f; // units per second along the ring
-    public float respawnDelay = 1f; // in sec
+    public float respawnDelay = 0.5f; // in sec
 
     private Player player;
     private WaveController currentWave;

@@ -78,9 +78,9 @@ public class JobTests
     [Fact]
     public void AutoGeneratorFiresOnlyOnItsCurrentLevelUntilItEnds()
     {
-        Play play = new Play().Do(Play.TutoGoals).Do(Play.ToTutoEnd);
+        Play play = new Play().Do("wait 0.1");
         Assert.Empty(Play.Rings(WaveType.Kill));
-        play.Do(Play.ToLevel1).Do("wait 0.1");
+        play.Do(Play.TutoGoals).Do(Play.ToTutoEnd).Do(Play.ToLevel1).Do("wait 0.1");
         Assert.NotEmpty(Play.Rings(WaveType.Kill));
         play.Do(Play.ToLevel1End).Do("wait 3");
         Assert.True(play.scene.level1.IsLevelEnded());
@@ -141,6 +141,9 @@ public class JobTests
         Assert.Single(Play.Events, e => e == "flyDies");
         play.Do("hold S", "wait 0.9", "release S");
         Assert.True(play.WaitFor(() => play.Player.IsDyingOrRespawning()));
+        Assert.True(play.WaitFor(() => !play.Player.IsDyingOrRespawning()));
+        play.Do("wait 0.05");
+        Assert.Contains(Play.Rings(WaveType.Kill), ring => ring.currentRadius < 0.7f);
     }
 
     [Fact]
@@ -178,10 +181,10 @@ public class JobTests
     [Fact]
     public void ResetRespawnsOnTheStartRing()
     {
-        Play play = new Play().Do(Play.TutoGoals).Do("click -5 0", "wait 1.5", "press R");
+        Play play = new Play().Do(Play.TutoGoals).Do("click -5 0", "wait 1.2", "press R");
         Assert.True(play.Player.IsDyingOrRespawning());
         Assert.Null(play.Ring);
-        play.Do("wait 1.1");
+        play.Do("wait 0.6");
         Assert.False(play.Player.IsDyingOrRespawning());
         Assert.Equal("Wave Start", play.Ring);
         Assert.Equal(new Vector2(-3, 0).ToString(), play.Position.ToString());
