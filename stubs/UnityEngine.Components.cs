@@ -23,11 +23,6 @@ namespace UnityEngine
             get { return (float)scaledTime; }
         }
 
-        public static float realtimeSinceStartup
-        {
-            get { return (float)realTime; }
-        }
-
         public static float deltaTime { get; internal set; }
 
         public static float smoothDeltaTime

@@ -274,6 +274,7 @@ public class JobTests
     public void SavedFlyStartsTheGoldGeneratorAndTheBonus()
     {
         Play play = new Play().Do(Play.TutoGoals).Do(Play.ToTutoEnd).Do(Play.ToLevel1).Do(Play.ToLevel1End).Do(Play.Hatch).Do("wait 8").Do(Play.ToCredits);
+        Assert.Contains("gameEndedFrom0To6", Play.Events);
         Assert.True(play.WaitFor(() => Play.Events.Contains("flySaved")));
         Assert.True(play.scene.credits.HasBonus());
         Assert.True(play.scene.credits.GetBonus.activeSelf);
