@@ -11,8 +11,6 @@ public class EntitySoundBank : ScriptableObject
     public AudioClip entityDeath;
     public AudioClip entityBlossom;
 
-    private GameObject entity;
-
     public void OnGeneratorClick(int index)
     {
         // The index is clamped, so out-of-range values play the first or last clip; an empty array
@@ -27,19 +25,16 @@ public class EntitySoundBank : ScriptableObject
 
     public void OnEntitySpawn(GameObject entity)
     {
-        // Only one entity is kept, so a shared bank stops the life sound of the most recently
-        // spawned entity.
-        this.entity = entity;
         SoundManager.Instance.PlayEntityLife(entity, entityLife);
     }
 
-    public void OnEntityDies()
+    public void OnEntityDies(GameObject entity)
     {
         SoundManager.Instance.PlayFXAudioClip(entityDeath);
         SoundManager.Instance.StopEntityLife(entity);
     }
 
-    public void OnEntityBlossom()
+    public void OnEntityBlossom(GameObject entity)
     {
         SoundManager.Instance.PlayFXAudioClip(entityBlossom);
         SoundManager.Instance.StopEntityLife(entity);

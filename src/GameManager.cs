@@ -291,7 +291,7 @@ public class GameManager : MonoBehaviour {
         pos += new Vector3(0, 0, -10);
 
         float moveStartTime = Time.time;
-        // The loop exits before progress reaches 1, so the last frame can stop just short of pos.
+        // The loop exits before progress reaches 1, so the camera is set on pos after it.
         while ((Time.time - moveStartTime) < (camTravelDuration))
         {
             // Cubic ease-out 1-(1-t)^3, e.g. at t = 0.5 the progress is 0.875.
@@ -304,6 +304,8 @@ public class GameManager : MonoBehaviour {
             Camera.main.transform.position = Vector3.Lerp(initialPos, pos, progress);
             yield return new WaitForEndOfFrame();
         }
+
+        Camera.main.transform.position = pos;
     }
 
     /***********************/

@@ -21,7 +21,7 @@ public static class Helper
         byte[] bytes = ue.GetBytes(strToEncrypt);
 
         // hash bytes
-        MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+        using MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
         byte[] hashBytes = md5.ComputeHash(bytes);
 
         // Convert the hashed bytes to a string (base 16) and pad with 0

@@ -102,13 +102,14 @@ public class MoucheController : MonoBehaviour, IAnimal
         distanceFromPlayer = Vector2.Distance(transform.position, player.transform.position);
         distanceFromGoldGen = Vector2.Distance(transform.position, goldGeneratorPosition);
 
-		// On the last level speed is doubled once; endSpeedBoost stops the coroutine from
-		// restarting every frame.
+		// On the last level speed is doubled once, so the later chase, wander and click speeds keep
+		// the doubling; endSpeedBoost stops it from doubling again every frame.
 		if (!endSpeedBoost && GameManager.Instance.GetCurrentLevelNum() == GameManager.Instance.levels.Count - 1)
         {
 			endSpeedBoost = true;
+			speed *= 2f;
 			StopCoroutine("ChangeSpeed");
-			StartCoroutine("ChangeSpeed", speed * 2f);
+			StartCoroutine("ChangeSpeed", speed);
 		}
 
 		// switch direction
@@ -531,7 +532,7 @@ public class MoucheController : MonoBehaviour, IAnimal
 
 		goldGenerator.GetComponent<WaveGenerator>().EnableGoldGenerator();
 		goldGenerator.GetComponentInParent<CreditController>().EnableBonus();
-		sounds.OnEntityBlossom();
+		sounds.OnEntityBlossom(gameObject);
 
 		// Called from the gold animation; sounds must have been set through SetSoundBank first, or
 		// this throws.
@@ -541,7 +542,7 @@ public class MoucheController : MonoBehaviour, IAnimal
 	public void DestroyFly()
     {
 		AnalyticsManager.OnFlyDies();
-		sounds.OnEntityDies();
+		sounds.OnEntityDies(gameObject);
 		Destroy(gameObject);
 	}
 

@@ -268,6 +268,13 @@ public class JobTests
         Vector2 fly = play.Fly.transform.position;
         play.Do("click " + fly.x + " " + fly.y);
         Assert.Contains("flyClick", Play.Sounds);
+
+        // Left behind on the last level, it wanders at half its doubled speed: 1 a second.
+        play = new Play(scene => scene.flyPrefab.GetComponent<MoucheController>().maxDistance = 6).Do(Play.TutoGoals).Do(Play.ToTutoEnd).Do(Play.ToLevel1).Do(Play.ToLevel1End).Do(Play.Hatch)
+            .Do("wait 8", "hold Z", "hold D", "wait 1.5", "release Z", "wait 1", "release D", "wait 1.5");
+        fly = play.Fly.transform.position;
+        play.Do("wait 0.016");
+        Assert.Equal(1f / 60, Vector2.Distance(fly, play.Fly.transform.position), 4);
     }
 
     [Fact]
