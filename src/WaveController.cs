@@ -169,18 +169,18 @@ public class WaveController : MonoBehaviour
         {
             // Each ActiveWave ring triggers every manual, non-active generator its edge passes,
             // and each generator only once per ring.
-            GameObject[] objectTaggued = GameObject.FindGameObjectsWithTag("WaveGenerator");
-            foreach (GameObject activeWaveGenerator in objectTaggued)
+            GameObject[] generatorObjects = GameObject.FindGameObjectsWithTag("WaveGenerator");
+            foreach (GameObject generatorObj in generatorObjects)
             {
-                if (IsTouchingWave(activeWaveGenerator.transform.position))
+                if (IsTouchingWave(generatorObj.transform.position))
                 {
-                    WaveGenerator currentActiveWave = activeWaveGenerator.GetComponent<WaveGenerator>();
-                    if (currentActiveWave.waveType != WaveType.ActiveWave
-                        && !waveGeneratorActivated.Contains(activeWaveGenerator)
-                       && currentActiveWave.autoGenerateFrequency == 0.0f)
+                    WaveGenerator generator = generatorObj.GetComponent<WaveGenerator>();
+                    if (generator.waveType != WaveType.ActiveWave
+                        && !waveGeneratorActivated.Contains(generatorObj)
+                       && generator.autoGenerateFrequency == 0.0f)
                     {
-                        waveGeneratorActivated.Add(activeWaveGenerator);
-                        currentActiveWave.GenerateWave();
+                        waveGeneratorActivated.Add(generatorObj);
+                        generator.GenerateWave();
                     }
                 }
             }
