@@ -15,7 +15,7 @@ public class CameraResizer : MonoBehaviour
 
 			Vector3 vectorScale = Vector3.one;
 			// Only y is stretched, and only for screens taller than 16:9.
-			vectorScale.y = (float) Mathf.Max(1f, v / camera169Height);
+			vectorScale.y = Mathf.Max(1f, v / camera169Height);
 
 			backgroundSprite.transform.localScale = vectorScale;
 		}

@@ -144,7 +144,7 @@ public class WaveGenerator : MonoBehaviour
         waveHover.color = new Color(hoverWaveColor.r, hoverWaveColor.g, hoverWaveColor.b, 0);
         waveHover.thickness = GameManager.GetThicknessValue(WaveSpeed.Normal);
         waveHover.transform.position = new Vector3(transform.position.x, transform.position.y, 0f);
-        waveHover.GetComponent<WaveController>().Init();
+        waveHover.Init();
     }
 
     
